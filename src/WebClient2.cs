@@ -1,0 +1,25 @@
+using System.Net;
+
+namespace InterconectadosLib
+{
+	class WebClient2 : WebClient
+	{
+		private readonly int _timeout;
+
+		public WebClient2(int timeout) :
+			base()
+		{
+			_timeout = timeout;
+		}
+
+		protected override WebRequest GetWebRequest(System.Uri uri)
+		{
+			WebRequest w = base.GetWebRequest(uri);
+
+			// WebRequest.Timeout is in milliseconds, so 60 seconds becomes 60000.
+			w.Timeout = _timeout * 1000;
+
+			return w;
+		}
+	}
+}
