@@ -16,6 +16,10 @@ namespace InterconectadosLib
 		/// The timeout in seconds to be used for requests against the gateway.
 		/// </summary>
 	    public int Timeout { get; set; }
+		/// <summary>
+		/// The base address of the gateway.
+		/// </summary>
+		public string Url { get; set; } = "https://www.interconectados.net/api2/";
 
 	    /// <summary>
 	    /// The timeout is in seconds and applies to every request made by this instance.
@@ -58,13 +62,13 @@ namespace InterconectadosLib
 		    switch (action)
 		    {
 			    case GatewayAction.GetCredits:
-					return $"https://www.interconectados.net/api2/get.asp?{credentials}&get=credits{appendQuery}";
+					return $"{Url}get.asp?{credentials}&get=credits{appendQuery}";
 			    case GatewayAction.GetStatus:
-					return $"https://www.interconectados.net/api2/get.asp?{credentials}&get=status{appendQuery}";
+					return $"{Url}get.asp?{credentials}&get=status{appendQuery}";
 			    case GatewayAction.SendMessage:
 					// Sending uses a different path with no "get=" parameter, so appendQuery must
 					// carry the numbers and text.
-					return $"https://www.interconectados.net/api2/?{credentials}{appendQuery}";
+					return $"{Url}?{credentials}{appendQuery}";
 			    default:
 				    return null;
 		    }
