@@ -75,8 +75,9 @@ namespace InterconectadosLib.Stubs
 			Credits -= numbers.Length;
 			foreach (string number in numbers)
 			{
-				Sent.Add($"{number} {text}");
-				Console.WriteLine($"{number} {text}");
+				string line = $"{number} {text}";
+				Sent.Add(line);
+				Console.WriteLine(line);
 			}
 
 			return $"200 OK: {numbers.Length} sent";
