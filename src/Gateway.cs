@@ -41,7 +41,8 @@ namespace InterconectadosLib
 		    {
 				// Any reply that does not parse wholly as an int, like any network failure, ends
 				// in the catch and gives -1.
-				return int.Parse(new WebClient2(Timeout).DownloadString(GetGatewayUrl(GatewayAction.GetCredits)));
+				using WebClient2 client = new WebClient2(Timeout);
+				return int.Parse(client.DownloadString(GetGatewayUrl(GatewayAction.GetCredits)));
 		    }
 			catch
 			{}
@@ -56,8 +57,8 @@ namespace InterconectadosLib
 	    /// <param name="appendQuery">Optional additional query to be appended to the URL.</param>
 	    private string GetGatewayUrl(GatewayAction action, string appendQuery = "")
 	    {
-		    // Username and Password go into the query string exactly as stored.
-		    string credentials = $"user={Username}&password={Password}";
+		    // Username and Password are percent-escaped, so '&', '#', '+' or '%' in them reach the gateway as typed.
+		    string credentials = $"user={Uri.EscapeDataString(Username ?? "")}&password={Uri.EscapeDataString(Password ?? "")}";
 
 		    switch (action)
 		    {
@@ -92,7 +93,8 @@ namespace InterconectadosLib
 	    {
 		    try
 		    {
-				status = new WebClient2(Timeout).DownloadString(GetGatewayUrl(GatewayAction.GetStatus));
+				using WebClient2 client = new WebClient2(Timeout);
+				status = client.DownloadString(GetGatewayUrl(GatewayAction.GetStatus));
 
 				// The gateway counts as online when its reply contains "activa" in any letter
 				// case.
@@ -152,9 +154,11 @@ namespace InterconectadosLib
 	    {
 		    try
 		    {
-				// Only the text is percent-escaped. Numbers are joined with commas, so {"34600",
-				// "34700"} sends "phonenumber=34600,34700". A null msg sends an empty Text.
-				response = new WebClient2(Timeout).DownloadString(GetGatewayUrl(GatewayAction.SendMessage, $"&phonenumber={String.Join(",", numbers)}&Text={Uri.EscapeDataString(msg ?? "")}"));
+				// Each number and the text are percent-escaped, so a leading '+' stays a plus. Numbers
+				// are joined with commas, so {"34600", "34700"} sends "phonenumber=34600,34700". A null
+				// msg sends an empty Text.
+				using WebClient2 client = new WebClient2(Timeout);
+				response = client.DownloadString(GetGatewayUrl(GatewayAction.SendMessage, $"&phonenumber={String.Join(",", Array.ConvertAll(numbers, Uri.EscapeDataString))}&Text={Uri.EscapeDataString(msg ?? "")}"));
 
 				// Success means the reply begins with "200". Any other reply is still returned in
 				// response; only a thrown request leaves it null.

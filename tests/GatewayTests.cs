@@ -8,15 +8,16 @@ namespace InterconectadosLib.Tests
 	public class GatewayTests
 	{
 		private const string Text = "Pago & 100% ¿hoy? ñ";
+		private const string Password = "cl&ve+1%#";
 		private readonly GatewayStub _stub;
 		private readonly Gateway _gateway;
 
 		public GatewayTests()
 		{
 			int port = FreePort();
-			_stub = new GatewayStub(port, "ana", "clave", 10);
+			_stub = new GatewayStub(port, "ana", Password, 10);
 			_stub.Start();
-			_gateway = new Gateway("ana", "clave", 5) { Url = $"http://127.0.0.1:{port}/api2/" };
+			_gateway = new Gateway("ana", Password, 5) { Url = $"http://127.0.0.1:{port}/api2/" };
 		}
 
 		private static int FreePort()
@@ -44,9 +45,9 @@ namespace InterconectadosLib.Tests
 		[Fact]
 		public void SendMessagesSendsTheTextToEachNumber()
 		{
-			Assert.True(_gateway.SendMessages(new[] { "34600", "34700" }, Text, out string response));
+			Assert.True(_gateway.SendMessages(new[] { "+34600", "34700" }, Text, out string response));
 			Assert.StartsWith("200", response);
-			Assert.Equal(new[] { $"34600 {Text}", $"34700 {Text}" }, _stub.Sent);
+			Assert.Equal(new[] { $"+34600 {Text}", $"34700 {Text}" }, _stub.Sent);
 			Assert.Equal(8, _gateway.GetCredits());
 		}
 
@@ -71,7 +72,7 @@ namespace InterconectadosLib.Tests
 		[Fact]
 		public void NothingListeningGivesFalseAndNull()
 		{
-			Gateway gateway = new Gateway("ana", "clave", 5) { Url = $"http://127.0.0.1:{FreePort()}/api2/" };
+			Gateway gateway = new Gateway("ana", Password, 5) { Url = $"http://127.0.0.1:{FreePort()}/api2/" };
 			Assert.False(gateway.GetStatus(out string status));
 			Assert.Null(status);
 			Assert.False(gateway.SendMessages(new[] { "34600" }, Text, out string response));
