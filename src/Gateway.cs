@@ -41,7 +41,7 @@ namespace InterconectadosLib
 		    {
 				// Any reply that does not parse wholly as an int, like any network failure, ends
 				// in the catch and gives -1.
-				using WebClient2 client = new WebClient2(Timeout);
+				using TimeoutWebClient client = new TimeoutWebClient(Timeout);
 				return int.Parse(client.DownloadString(GetGatewayUrl(GatewayAction.GetCredits)));
 		    }
 			catch
@@ -93,7 +93,7 @@ namespace InterconectadosLib
 	    {
 		    try
 		    {
-				using WebClient2 client = new WebClient2(Timeout);
+				using TimeoutWebClient client = new TimeoutWebClient(Timeout);
 				status = client.DownloadString(GetGatewayUrl(GatewayAction.GetStatus));
 
 				// The gateway counts as online when its reply contains "activa" in any letter
@@ -157,7 +157,7 @@ namespace InterconectadosLib
 				// Each number and the text are percent-escaped, so a leading '+' stays a plus. Numbers
 				// are joined with commas, so {"34600", "34700"} sends "phonenumber=34600,34700". A null
 				// msg sends an empty Text.
-				using WebClient2 client = new WebClient2(Timeout);
+				using TimeoutWebClient client = new TimeoutWebClient(Timeout);
 				response = client.DownloadString(GetGatewayUrl(GatewayAction.SendMessage, $"&phonenumber={String.Join(",", Array.ConvertAll(numbers, Uri.EscapeDataString))}&Text={Uri.EscapeDataString(msg ?? "")}"));
 
 				// Success means the reply begins with "200". Any other reply is still returned in

@@ -2,11 +2,11 @@ using System.Net;
 
 namespace InterconectadosLib
 {
-	class WebClient2 : WebClient
+	class TimeoutWebClient : WebClient
 	{
 		private readonly int _timeout;
 
-		public WebClient2(int timeout) :
+		public TimeoutWebClient(int timeout) :
 			base()
 		{
 			_timeout = timeout;
