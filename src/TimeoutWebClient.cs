@@ -14,12 +14,12 @@ namespace InterconectadosLib
 
 		protected override WebRequest GetWebRequest(System.Uri uri)
 		{
-			WebRequest w = base.GetWebRequest(uri);
+			WebRequest request = base.GetWebRequest(uri);
 
 			// WebRequest.Timeout is in milliseconds, so 60 seconds becomes 60000.
-			w.Timeout = _timeout * 1000;
+			request.Timeout = _timeout * 1000;
 
-			return w;
+			return request;
 		}
 	}
 }
