@@ -6,8 +6,7 @@ namespace InterconectadosLib
 	{
 		private readonly int _timeout;
 
-		public TimeoutWebClient(int timeout) :
-			base()
+		public TimeoutWebClient(int timeout)
 		{
 			_timeout = timeout;
 		}
